@@ -148,6 +148,7 @@ namespace Follower
             ConfigBuilder = new ConfigBuilder("examplemods.follower", "Follower");
             ConfigBuilder.Build();
             SceneManager.activeSceneChanged += OnSceneChange;
+            MonoSingleton<GameConsole.Console>.Instance.RegisterCommand(new DebugSpawnScraphead());
             // The bundle is static, so it is loaded at most once per session even if Awake runs
             // again.
             if (bundle == null)
@@ -183,6 +184,18 @@ namespace Follower
         {
             Harmony harmony = new Harmony("examplemods.follower");
             harmony.PatchAll();
+        }
+
+        public void Update()
+        {
+            upgprice = defaultupgprice * followerevolution.Value * (followerlevel.Value / 25 + 1);
+            followerlevelpublic.SetLabelText("Level " + followerlevel.Value);
+            plymoney.SetLabelText(creds.Value + "<color=yellow>'</color>");
+            // The pet is made again on entering a level, after a revive and when taken out of storage.
+            if (!petdead && SceneHelper.CurrentScene != "Main Menu" && follower == null)
+            {
+                follower = MakeFollower();
+            }
         }
 
         [HarmonyPatch]
