@@ -6,15 +6,16 @@ namespace Follower.Tests
     public class FollowerTests
     {
         const string Pet = "dronefleshsnakeeye(Clone) at (2, 3, 5) scale (1, 1, 1), enemy PlayerDrone";
+        const string Player = "Player at (2, 0, 5) scale (1, 1, 1)\n";
 
         [Fact]
-        public void Follower_appears_in_a_level_and_again_after_a_revive()
+        public void Follower_appears_in_each_level_and_not_in_the_main_menu()
         {
-            var output = Game.Play("look\nscene Level 0-1\nlook\nkillpet\nlook\npress Revive follower\nlook", "maincode.creds=10000");
+            var output = Game.Play("look\nscene Level 0-1\nlook\nscene Level 0-2\nlook");
 
             // The main menu holds the notice alone; the level's first look starts with the player.
-            Assert.Contains("modloaded(Clone) at (0, 0, 0) scale (1, 1, 1)\nPlayer at (2, 0, 5)", output);
-            Assert.Equal(2, Regex.Matches(output, Regex.Escape(Pet)).Count);
+            Assert.Contains("modloaded(Clone) at (0, 0, 0) scale (1, 1, 1)\n" + Player, output);
+            Assert.Equal(2, Regex.Matches(output, Regex.Escape(Player + Pet)).Count);
         }
 
         [Theory]
@@ -27,17 +28,29 @@ namespace Follower.Tests
         }
 
         [Fact]
-        public void Labels_show_the_level_and_the_money()
+        public void Follower_dies_with_a_message_unless_stored_and_stays_gone()
         {
-            var output = Game.Play("menu", "maincode.followerlevel=7\nmaincode.creds=12500");
+            var output = Game.Play("scene Level 0-1\npress Select item to buy\nkillpet\npress Select item to buy\nkillpet\nlook\nlook");
 
-            Assert.Contains("Follower Level: Level 7\nYour money: 12500<color=yellow>'</color>", output);
+            Assert.Single(Regex.Matches(output, "has died"));
+            Assert.EndsWith("HUD: <color=red>Pet has died...</color>\n" + Player + Player, output);
         }
 
         [Fact]
-        public void Console_command_logs_its_line()
+        public void Messages_use_the_typed_name()
         {
-            Assert.Contains("[Info] how did you even find this?", Game.Play("console follower-debug"));
+            Assert.Contains("HUD: <color=red>Rex has died...</color>", Game.Play("scene Level 0-1\nset Follower Name Rex\nkillpet"));
+        }
+
+        [Fact]
+        public void Level_evolution_money_and_name_are_kept_between_runs()
+        {
+            var folder = Game.Folder("maincode.followerlevel=50\nmaincode.creds=20001");
+            Game.Run(folder, "press Evolve follower\nscene Level 0-1\nkill Husk V2\npress Upgrade follower\nset Follower Name Rex");
+            var output = Game.Run(folder, "scene Level 0-1\nlook\nmenu");
+
+            Assert.Contains("Drone(Clone) at (2, 3, 5) scale (1, 1, 1), enemy PlayerDrone", output);
+            Assert.Contains("Follower Name: Rex\nFollower Level: Level 2\nYour money: 5000<", output);
         }
     }
 }

@@ -31,5 +31,17 @@ namespace Follower.Tests
             output = Game.Run(noBundle, "scene Level 0-1\nscene Main Menu", noBundle);
             Assert.Single(Regex.Matches(output, "HUD: Follower mod failed to load"));
         }
+
+        [Fact]
+        public void Console_command_logs_its_line()
+        {
+            Assert.Contains("[Info] how did you even find this?", Game.Play("console follower-debug"));
+        }
+
+        [Fact]
+        public void Scores_are_never_submitted()
+        {
+            Assert.DoesNotContain("submitted", Game.Play("scene Level 0-1\nsubmit"));
+        }
     }
 }
