@@ -29,6 +29,7 @@ namespace Follower.Tests
                 if (Path.GetFileName(file) != "followermod") File.Copy(file, Path.Combine(noBundle, Path.GetFileName(file)));
             }
             output = Game.Run(noBundle, "scene Level 0-1\nscene Main Menu", noBundle);
+            Directory.Delete(noBundle, true);
             Assert.Single(Regex.Matches(output, "HUD: Follower mod failed to load"));
         }
 
