@@ -5,17 +5,14 @@ namespace Follower.Tests
 {
     public class FollowerTests
     {
-        const string Pet = "dronefleshsnakeeye(Clone) at (2, 3, 5) scale (1, 1, 1), enemy PlayerDrone";
-        const string Player = "Player at (2, 0, 5) scale (1, 1, 1)\n";
-
         [Fact]
         public void Follower_appears_in_each_level_and_not_in_the_main_menu()
         {
             var output = Game.Play("look\nscene Level 0-1\nlook\nscene Level 0-2\nlook");
 
             // The main menu holds the notice alone; the level's first look starts with the player.
-            Assert.Contains("modloaded(Clone) at (0, 0, 0) scale (1, 1, 1)\n" + Player, output);
-            Assert.Equal(2, Regex.Matches(output, Regex.Escape(Player + Pet)).Count);
+            Assert.Contains("modloaded(Clone) at (0, 0, 0) scale (1, 1, 1)\n" + Game.Player, output);
+            Assert.Equal(2, Regex.Matches(output, Regex.Escape(Game.Player + Game.Pet)).Count);
         }
 
         [Theory]
@@ -33,7 +30,7 @@ namespace Follower.Tests
             var output = Game.Play("scene Level 0-1\npress Select item to buy\nkillpet\npress Select item to buy\nkillpet\nlook\nlook");
 
             Assert.Single(Regex.Matches(output, "has died"));
-            Assert.EndsWith("HUD: <color=red>Pet has died...</color>\n" + Player + Player, output);
+            Assert.EndsWith("HUD: <color=red>Pet has died...</color>\n" + Game.Player + Game.Player, output);
         }
 
         [Fact]

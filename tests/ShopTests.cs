@@ -6,8 +6,6 @@ namespace Follower.Tests
 {
     public class ShopTests
     {
-        const string Player = "Player at (2, 0, 5) scale (1, 1, 1)\n";
-
         [Fact]
         public void Kills_pay_by_type_boss_and_class_times_the_difficulty()
         {
@@ -75,7 +73,7 @@ namespace Follower.Tests
         {
             var output = Game.Play("scene Level 0-1\npress Unstuck follower\nlook");
 
-            Assert.EndsWith(Player + "dronefleshsnakeeye(Clone) at (2, 3, 5) scale (1, 1, 1), enemy PlayerDrone, health 10\n", output);
+            Assert.EndsWith(Game.Player + Game.Pet + ", health 10\n", output);
         }
 
         [Fact]
@@ -83,8 +81,8 @@ namespace Follower.Tests
         {
             var output = Game.Play("scene Level 0-1\npress Select item to buy\nmenu\nlook\npress Select item to buy\nmenu\nlook");
 
-            Assert.Contains("Select item to buy: Remove pet from storage\n" + Player + "[Info]", output);
-            Assert.EndsWith("Select item to buy: Store pet\n" + Player + "dronefleshsnakeeye(Clone) at (2, 3, 5) scale (1, 1, 1), enemy PlayerDrone, health 10\n", output);
+            Assert.Contains("Select item to buy: Remove pet from storage\n" + Game.Player + "[Info]", output);
+            Assert.EndsWith("Select item to buy: Store pet\n" + Game.Player + Game.Pet + ", health 10\n", output);
         }
     }
 }
