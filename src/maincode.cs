@@ -157,7 +157,7 @@ namespace Follower
                 bundle = UnityEngine.AssetBundle.LoadFromFile(Path.Combine(bundlepath, "followermod"));
                 Log("Got bundle " + bundle?.ToString());
 
-                for (int i = 0; i < bundle.GetAllAssetNames().Length; ++i)
+                for (int i = 0; bundle != null && i < bundle.GetAllAssetNames().Length; ++i)
                 {
                     Log(bundle.GetAllAssetNames()[i]);
                 }
@@ -400,7 +400,7 @@ namespace Follower
 
         public static void ReviveCompanion()
         {
-            if(petdead == false)
+            if(petdead == false || companionstored == true)
             {
                 SendHudMessage("<color=red>" + followername.Value + " is not dead!</color>", 0, false);
             }
@@ -408,7 +408,7 @@ namespace Follower
             {
                 SendHudMessage("<color=red> Not enough money.\n You need " + (10000 * followerevolution.Value - creds.Value) + " more </color>", 0, false);
             }
-            if (creds.Value >= 10000 * followerevolution.Value && petdead == true)
+            if (creds.Value >= 10000 * followerevolution.Value && petdead == true && companionstored == false)
             {
                 SendHudMessage("<color=green>Successfully Revived " + followername.Value + " for </color>" + (10000 * followerevolution.Value) + "<color=yellow>'</color>", 0, false);
                 creds.SetValue(creds.Value - 10000 * followerevolution.Value);
@@ -493,15 +493,18 @@ namespace Follower
 
         /// <summary>
         /// The level goes back to 1, so the next evolution needs another 49 upgrades. The pet is
-        /// rebuilt with the new evolution's prefab, and since the level is now 1, forms 4 and up
-        /// start at half scale.
+        /// rebuilt with the new evolution's prefab, now if it is alive in a level, else when it is
+        /// next made. Since the level is now 1, forms 4 and up start at half scale.
         /// </summary>
         public static void EvolveCompanion2()
         {
             followerevolution.SetValue(followerevolution.Value + 1);
             followerlevel.SetValue(1);
-            Destroy(follower);
-            follower = MakeFollower();
+            if (!petdead && SceneHelper.CurrentScene != "Main Menu")
+            {
+                Destroy(follower);
+                follower = MakeFollower();
+            }
         }
 
         /// <summary>

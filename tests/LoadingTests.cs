@@ -31,6 +31,7 @@ namespace Follower.Tests
             output = Game.Run(noBundle, "scene Level 0-1\nscene Main Menu", noBundle);
             Directory.Delete(noBundle, true);
             Assert.Single(Regex.Matches(output, "HUD: Follower mod failed to load"));
+            Assert.DoesNotContain("maincode.Awake", output);
         }
 
         [Fact]

@@ -55,6 +55,10 @@ namespace Follower.Tests
             Assert.Contains("Follower Level: Level 1\nYour money: 99<", output);
             Assert.Contains("Pet needs to be at maximum level", output);
             Assert.Contains("Pet already at maximum evolution", Game.Play("press Evolve follower", "maincode.followerlevel=50\nmaincode.followerevolution=5\nmaincode.creds=999999"));
+            // A dead pet stays dead, and comes back in its new form.
+            output = Game.Play("scene Level 0-1\nkillpet\npress Evolve follower\nlook\npress Revive follower\nlook", "maincode.followerlevel=50\nmaincode.creds=99999");
+            Assert.Contains("20001<color=yellow>'</color>\n" + Game.Player + "HUD:", output);
+            Assert.EndsWith(Game.Player + "Drone(Clone) at (2, 3, 5) scale (1, 1, 1), enemy PlayerDrone, health 10\n", output);
         }
 
         [Fact]
@@ -79,9 +83,10 @@ namespace Follower.Tests
         [Fact]
         public void Store_takes_the_follower_away_and_brings_it_back()
         {
-            var output = Game.Play("scene Level 0-1\npress Select item to buy\nmenu\nlook\npress Select item to buy\nmenu\nlook");
+            var output = Game.Play("scene Level 0-1\npress Select item to buy\npress Revive follower\nmenu\nlook\npress Select item to buy\nmenu\nlook", "maincode.creds=10000");
 
             Assert.Contains("Select item to buy: Remove pet from storage\n" + Game.Player + "[Info]", output);
+            Assert.Contains("Pet is not dead!", output);
             Assert.EndsWith("Select item to buy: Store pet\n" + Game.Player + Game.Pet + ", health 10\n", output);
         }
     }
