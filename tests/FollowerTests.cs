@@ -46,7 +46,7 @@ namespace Follower.Tests
             Game.Run(folder, "press Evolve follower\nscene Level 0-1\nkill Husk V2\npress Upgrade follower\nset Follower Name Rex");
             var output = Game.Run(folder, "scene Level 0-1\nlook\nmenu");
 
-            Assert.Contains("Drone(Clone) at (2, 3, 5) scale (1, 1, 1), enemy PlayerDrone", output);
+            Assert.Contains(Game.Drone, output);
             Assert.Contains("Follower Name: Rex\nFollower Level: Level 2\nYour money: 5000<", output);
         }
     }

@@ -12,6 +12,8 @@ namespace Follower.Tests
         // What `look` prints for the player, and for the first form of the pet above them.
         public const string Player = "Player at (2, 0, 5) scale (1, 1, 1)\n";
         public const string Pet = "dronefleshsnakeeye(Clone) at (2, 3, 5) scale (1, 1, 1), enemy PlayerDrone";
+        // The second form, the game's Drone.
+        public const string Drone = "Drone(Clone) at (2, 3, 5) scale (1, 1, 1), enemy PlayerDrone";
 
         public static readonly string Built = AppContext.BaseDirectory.Replace(Path.Combine("tests", "bin"), Path.Combine("example", "bin"));
 

@@ -51,14 +51,14 @@ namespace Follower.Tests
 
             Assert.Contains("You need 1 more", output);
             Assert.Contains("Successfully evolved Pet for </color>20001", output);
-            Assert.Contains("Drone(Clone) at (2, 3, 5) scale (1, 1, 1), enemy PlayerDrone", output);
+            Assert.Contains(Game.Drone, output);
             Assert.Contains("Follower Level: Level 1\nYour money: 99<", output);
             Assert.Contains("Pet needs to be at maximum level", output);
             Assert.Contains("Pet already at maximum evolution", Game.Play("press Evolve follower", "maincode.followerlevel=50\nmaincode.followerevolution=5\nmaincode.creds=999999"));
             // A dead pet stays dead, and comes back in its new form.
             output = Game.Play("scene Level 0-1\nkillpet\npress Evolve follower\nlook\npress Revive follower\nlook", "maincode.followerlevel=50\nmaincode.creds=99999");
             Assert.Contains("20001<color=yellow>'</color>\n" + Game.Player + "HUD:", output);
-            Assert.EndsWith(Game.Player + "Drone(Clone) at (2, 3, 5) scale (1, 1, 1), enemy PlayerDrone, health 10\n", output);
+            Assert.EndsWith(Game.Player + Game.Drone + ", health 10\n", output);
         }
 
         [Fact]
@@ -69,7 +69,7 @@ namespace Follower.Tests
             Assert.Contains("Pet is not dead!", output);
             Assert.Contains("You need 5000 more", output);
             Assert.Contains("Successfully Revived Pet for </color>20000", output);
-            Assert.Contains("Drone(Clone) at (2, 3, 5) scale (1, 1, 1), enemy PlayerDrone", output);
+            Assert.Contains(Game.Drone, output);
         }
 
         [Fact]
