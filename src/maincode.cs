@@ -108,8 +108,7 @@ namespace Follower
         /// </summary>
         public static T FetchFromBundle<T>(string key, bool autofill = false) where T : UnityEngine.Object
         {
-            var obj = bundle.LoadAsset<T>(autofill ? "assets/formods/petfollower/" + key : key);
-            return obj;
+            return bundle.LoadAsset<T>(autofill ? "assets/formods/petfollower/" + key : key);
         }
 
 
@@ -135,10 +134,6 @@ namespace Follower
                     Debug.LogError(msg);
                     break;
                 default:
-                    if(type > 3)
-                    {
-                        type = 3;
-                    }
                     break;
             }
         }
