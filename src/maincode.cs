@@ -85,7 +85,7 @@ namespace Follower
 
         public static bool petdead = false;
 
-        private static bool stored2 = true;
+        private static bool storeonnextpress = true;
 
         public static ConfigBuilder ConfigBuilder { get; private set; }
         /// <summary>
@@ -421,17 +421,17 @@ namespace Follower
         {
             if(!petdead && SceneHelper.CurrentScene != "Main Menu")
             {
-                float hpisave = follower.GetComponent<EnemyIdentifier>().health;
+                float savedhealth = follower.GetComponent<EnemyIdentifier>().health;
                 Destroy(follower);
                 follower = MakeFollower();
-                follower.GetComponent<EnemyIdentifier>().health = hpisave;
+                follower.GetComponent<EnemyIdentifier>().health = savedhealth;
                 if(followerevolution.Value < 5)
                 {
-                    follower.GetComponent<Drone>().health = hpisave;
+                    follower.GetComponent<Drone>().health = savedhealth;
                 }
                 if(followerevolution.Value >= 5)
                 {
-                    follower.GetComponent<Machine>().health = hpisave;
+                    follower.GetComponent<Machine>().health = savedhealth;
                 }
             }
         }
@@ -478,7 +478,7 @@ namespace Follower
                 creds.SetValue(creds.Value - Mathf.RoundToInt(defaultupgprice * 4 * followerevolution.Value * Mathf.Round(followerlevel.Value / 25) + 1));
                 // Money is deducted before the evolution step, which bumps the evolution, resets
                 // the level to 1 and respawns the pet with the next prefab.
-                EvolveCompanion2();
+                AdvanceEvolution();
                 if (menufollower != null)
                 {
                     Destroy(menufollower);
@@ -491,7 +491,7 @@ namespace Follower
         /// rebuilt with the new evolution's prefab, now if it is alive in a level, else when it is
         /// next made. Since the level is now 1, forms 4 and up start at half scale.
         /// </summary>
-        public static void EvolveCompanion2()
+        public static void AdvanceEvolution()
         {
             followerevolution.SetValue(followerevolution.Value + 1);
             followerlevel.SetValue(1);
@@ -505,13 +505,13 @@ namespace Follower
         /// <summary>
         /// Storage is a toggle driven by three flags. Storing sets companionstored and petdead to
         /// true. That makes the pet count as dead, so it is not respawned and the death message is
-        /// suppressed. stored2 records which branch the next press should take. The first block
-        /// runs only when a stored pet is being taken out. The second block runs only when a live
-        /// pet is being put in.
+        /// suppressed. storeonnextpress records which branch the next press should take. The first
+        /// block runs only when a stored pet is being taken out. The second block runs only when a
+        /// live pet is being put in.
         /// </summary>
         public static void StoreCompanion()
         {
-            if (petdead == true && companionstored == true && stored2 == false)
+            if (petdead == true && companionstored == true && storeonnextpress == false)
             {
                 Log("check 0 try");
                 petdead = false;
@@ -529,7 +529,7 @@ namespace Follower
 
 
             Log("check 0 = dead " + petdead + " stored " + companionstored);
-            if (petdead == false && companionstored == false && stored2 == true)
+            if (petdead == false && companionstored == false && storeonnextpress == true)
             {
                 Log("check 1 try");
                 companionstored = true;
@@ -545,11 +545,11 @@ namespace Follower
                 storebutton.SetLabel("Remove pet from storage");
             }
 
-            // stored2 flips only when one of the branches above changed state. A press while the
-            // pet is truly dead and not stored leaves it unchanged.
+            // storeonnextpress flips only when one of the branches above changed state. A press
+            // while the pet is truly dead and not stored leaves it unchanged.
             if (petdead == false || companionstored == true)
             {
-                stored2 = !stored2;
+                storeonnextpress = !storeonnextpress;
             }
             Log("check 1 = dead " + petdead + " stored " + companionstored);
         }
